@@ -26,7 +26,7 @@ namespace JalveVex.Windows.Forms.Grids
         {
         }
 
-        internal override string FormatEditValue(IFormattable f)
+        internal override string InternalGetTextValue(IFormattable f)
         {
             if (f == null)
             {
@@ -287,7 +287,7 @@ namespace JalveVex.Windows.Forms.Grids
             {
                 data = data.AddDays(step);
             }
-            else if (cur == "h")
+            else if (cur == "h" || cur == "H")
             {
                 data = data.AddHours(step);
             }
@@ -333,7 +333,7 @@ namespace JalveVex.Windows.Forms.Grids
                     value = ApplyStepOnSelection(value, sel, 1);
                 }
                 
-                string res = base.FormatEditValue(value);
+                string res = base.InternalGetTextValue(value);
                 SetValue(node, res );
                 s.Select(res, sel.Start, sel.Length);
             }
@@ -361,7 +361,7 @@ namespace JalveVex.Windows.Forms.Grids
 
                     value = ApplyStepOnSelection(value, sel, -1);
                 }
-                string res = base.FormatEditValue(value);
+                string res = base.InternalGetTextValue(value);
                 SetValue(node, res);
                 s.Select(res, sel.Start, sel.Length);
             }
