@@ -92,7 +92,7 @@ namespace JalveVex.Windows.Forms.Grids
             {
                 TypeConverter tc = pd.Converter == null ?
                     TypeDescriptor.GetConverter(pd.PropertyType) : pd.Converter;
-                if (value != null && pd.PropertyType != value.GetType())
+                if (value != null && !pd.PropertyType.IsInstanceOfType(value))
                 {
                     value = tc.ConvertFrom(
                         GetContext(node), CultureInfo.InvariantCulture, value);

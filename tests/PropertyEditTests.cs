@@ -23,6 +23,7 @@ namespace FlyGridTests
         public class Box
         {
             public Sides Sides { get; set; }
+            public Amount Total { get; set; }
         }
 
         /// <summary>The editor that a caller's type names: doubles the value without a UI.</summary>
@@ -30,7 +31,7 @@ namespace FlyGridTests
         {
             public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
             {
-                return new Amount(((Amount)value).Value * 2);
+                return new BigAmount(((Amount)value).Value * 2);
             }
         }
 
@@ -42,6 +43,14 @@ namespace FlyGridTests
             public Amount(int value)
             {
                 Value = value;
+            }
+        }
+
+        public class BigAmount : Amount
+        {
+            public BigAmount(int value)
+                : base(value)
+            {
             }
         }
 
@@ -104,6 +113,22 @@ namespace FlyGridTests
                 Assert.True(closedByEnter);
                 Assert.Equal(Sides.Left, box.Sides);
                 Assert.Equal("Left", ui.Editor.Text);
+            }
+        }
+
+        [Fact]
+        public void UIEditorResultOfADerivedTypeIsSetAsItIs()
+        {
+            Box box = new Box();
+            box.Total = new Amount(21);
+            PropertyEditColumn value = new PropertyEditColumn("Value", "Descriptor");
+            value.EditObject = box;
+            using (GridUi ui = new GridUi(value))
+            {
+                AddProperty(ui, box, "Total");
+                ui.Key(Keys.Enter);
+                ui.Key(Keys.F4);
+                Assert.Equal(42, box.Total.Value);
             }
         }
 

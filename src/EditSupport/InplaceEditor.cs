@@ -90,7 +90,7 @@ namespace JalveVex.Windows.Forms.Grids.EditSupport
                 case Keys.Down:
                     if (e.Alt)
                     {
-                        column.DropDown(this, node);
+                        DropDown();
                     }
                     else
                     {
@@ -98,12 +98,24 @@ namespace JalveVex.Windows.Forms.Grids.EditSupport
                     }
                     break;
                 case Keys.F4:
-                    column.DropDown(this, node);
+                    DropDown();
                     break;
                 default:
                     return;
             }
             e.SuppressKeyPress = true;
+        }
+
+        /// <summary>
+        /// Opens the column's drop-down; the focus comes back to the editor where no drop-down stays open.
+        /// </summary>
+        private void DropDown()
+        {
+            column.DropDown(this, node);
+            if (dropDown == null && !textBox.IsDisposed)
+            {
+                textBox.Focus();
+            }
         }
 
         public object GetService(Type serviceType)
