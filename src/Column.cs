@@ -295,21 +295,7 @@ namespace JalveVex.Windows.Forms.Grids
             }
             else if (values.Count > 0)
             {
-                switch (summaryKind)
-                {
-                    case SummaryKind.Sum:
-                        summary = values.Sum(value => Convert.ToDecimal(value));
-                        break;
-                    case SummaryKind.Average:
-                        summary = values.Average(value => Convert.ToDecimal(value));
-                        break;
-                    case SummaryKind.Min:
-                        summary = values.Min();
-                        break;
-                    case SummaryKind.Max:
-                        summary = values.Max();
-                        break;
-                }
+                summary = values.Sum(value => Convert.ToDecimal(value));
             }
             return FormatSummary(summaryKind, summary);
         }

@@ -41,29 +41,5 @@ namespace JalveVex.Windows.Forms.Grids
             }
             grid.Invalidate();
         }
-
-        protected override void SetItem(int index, Column item)
-        {
-            RemoveItem(index);
-            InsertItem(index, item);
-        }
-
-        protected override void RemoveItem(int index)
-        {
-            this[index].Grid = null;
-            base.RemoveItem(index);
-            if (!Contains(currentColumn))
-            {
-                CurrentColumn = Count > 0 ? this[0] : null;
-            }
-        }
-
-        protected override void ClearItems()
-        {
-            while (Count > 0)
-            {
-                RemoveItem(Count - 1);
-            }
-        }
     }
 }

@@ -119,7 +119,7 @@ namespace JalveVex.Windows.Forms
         {
             get
             {
-                if (currentNode != null && nodes.Contains(currentNode))
+                if (currentNode != null)
                 {
                     return currentNode;
                 }

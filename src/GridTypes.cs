@@ -21,9 +21,6 @@ namespace JalveVex.Windows.Forms.Grids
     {
         None,
         Sum,
-        Average,
-        Min,
-        Max,
         Count
     }
 

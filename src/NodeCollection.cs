@@ -4,7 +4,7 @@ using JalveVex.Windows.Forms.Data;
 namespace JalveVex.Windows.Forms.DataRoot
 {
     /// <summary>
-    /// The nodes of a FlyGrid, one row each; a change repaints the grid.
+    /// The nodes of a FlyGrid, one row each; an added node repaints the grid.
     /// </summary>
     public class NodeCollection : Collection<NodeBase>
     {
@@ -18,24 +18,6 @@ namespace JalveVex.Windows.Forms.DataRoot
         protected override void InsertItem(int index, NodeBase item)
         {
             base.InsertItem(index, item);
-            grid.Invalidate();
-        }
-
-        protected override void SetItem(int index, NodeBase item)
-        {
-            base.SetItem(index, item);
-            grid.Invalidate();
-        }
-
-        protected override void RemoveItem(int index)
-        {
-            base.RemoveItem(index);
-            grid.Invalidate();
-        }
-
-        protected override void ClearItems()
-        {
-            base.ClearItems();
             grid.Invalidate();
         }
     }

@@ -79,8 +79,8 @@ namespace FlyGridTests
 
                 amount.SummaryKind = SummaryKind.Count;
                 Assert.Equal("2.00", amount.GetSummaryText(ui.Grid.Nodes));
-                amount.SummaryKind = SummaryKind.Max;
-                Assert.Equal("MAX=?", amount.GetSummaryText(ui.Grid.Nodes.Skip(2)));
+                amount.SummaryKind = SummaryKind.Sum;
+                Assert.Equal("SUM=?", amount.GetSummaryText(ui.Grid.Nodes.Skip(2)));
             }
         }
 
