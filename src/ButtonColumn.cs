@@ -230,20 +230,20 @@ namespace JalveVex.Windows.Forms.Grids
 
         public override void OnKeyDown(FlyGrid grid, NodeBase node, KeyEventArgs ke)
         {
-            if (ke.KeyCode == Keys.Enter)
+            if (ke.KeyCode == Keys.Enter && OnButtonEnabled(node) && OnButtonVisible(node))
             {
                 OnButtonClick(node);
             }
             else
             {
-                base.HandleKeyDown(grid, node, ke);
+                base.OnKeyDown(grid, node, ke);
             }
         }
 
         public override void OnMouseDown(HitTestInfo hi, NodeBase node,
             MouseButtons button, Point pt)
         {
-            if (button == MouseButtons.Left && OnButtonEnabled(node))
+            if (button == MouseButtons.Left && OnButtonEnabled(node) && OnButtonVisible(node))
             {
                 downedNode = node;
                 downedColumn = this;

@@ -263,7 +263,24 @@ namespace JalveVex.Windows.Forms.Grids
         {
             string formatString = ExpandFormatString();
 
-            int pos = sel.Start;
+            // the index in the pattern of the part whose text holds the caret
+            int pos = 0;
+            while (pos < formatString.Length - 1)
+            {
+                try
+                {
+                    if (data.ToString((pos == 0 ? "%" : "") + formatString.Substring(0, pos + 1),
+                        DateTimeFormatInfo.CurrentInfo).Length > sel.Start)
+                    {
+                        break;
+                    }
+                }
+                catch (FormatException)
+                {
+                    // the pattern is cut inside a quoted text
+                }
+                pos++;
+            }
             if (pos >= formatString.Length)
             {
                 pos = formatString.Length - 1;
@@ -301,7 +318,11 @@ namespace JalveVex.Windows.Forms.Grids
             }
             else if (cur == "f")
             {
-                data = data.AddSeconds(step);
+                // one unit of the fraction's last digit
+                int start = formatString.Substring(0, pos).TrimEnd('f').Length;
+                int digits = formatString.Substring(start).Length -
+                    formatString.Substring(start).TrimStart('f').Length;
+                data = data.AddTicks(step * (long)Math.Pow(10, 7 - digits));
             }
             else if (cur == "t")
             {

@@ -7,10 +7,15 @@ using System.Windows.Forms.Design;
 namespace JalveVex.Windows.Forms.Design
 {
     /// <summary>
-    /// Edits a [Flags] enum value in a drop-down check list: the checked flags make the new value.
+    /// Edits a [Flags] enum value in a drop-down check list: the checked flags, and the bits that no flag names, make the new value.
     /// </summary>
     public class FlagsEnumEditor : UITypeEditor
     {
+        public override UITypeEditorEditStyle GetEditStyle(ITypeDescriptorContext context)
+        {
+            return UITypeEditorEditStyle.DropDown;
+        }
+
         public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
         {
             IWindowsFormsEditorService service = provider == null ? null :
@@ -19,15 +24,17 @@ namespace JalveVex.Windows.Forms.Design
             {
                 return value;
             }
-            ulong bits = Convert.ToUInt64(value);
+            ulong bits = ToBits(value);
+            ulong named = 0;
             using (CheckedListBox list = new CheckedListBox())
             {
                 list.CheckOnClick = true;
                 foreach (object flag in Enum.GetValues(value.GetType()))
                 {
-                    ulong flagBits = Convert.ToUInt64(flag);
+                    ulong flagBits = ToBits(flag);
                     if (flagBits != 0)
                     {
+                        named |= flagBits;
                         list.Items.Add(flag, (bits & flagBits) == flagBits);
                     }
                 }
@@ -39,13 +46,22 @@ namespace JalveVex.Windows.Forms.Design
                     }
                 };
                 service.DropDownControl(list);
-                bits = 0;
+                bits &= ~named;
                 foreach (object flag in list.CheckedItems)
                 {
-                    bits |= Convert.ToUInt64(flag);
+                    bits |= ToBits(flag);
                 }
             }
             return Enum.ToObject(value.GetType(), bits);
+        }
+
+        /// <summary>
+        /// The value's bits; a signed underlying type keeps its top bit.
+        /// </summary>
+        private static ulong ToBits(object value)
+        {
+            return Enum.GetUnderlyingType(value.GetType()) == typeof(ulong) ?
+                Convert.ToUInt64(value) : unchecked((ulong)Convert.ToInt64(value));
         }
     }
 }

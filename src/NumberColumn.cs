@@ -94,9 +94,15 @@ namespace JalveVex.Windows.Forms.Grids
         {
             if (noFormatEditValue)
             {
-                IFormattable f = GetValue(node) as IFormattable;
+                object data = GetValue(node);
+                IFormattable f = data as IFormattable;
                 if (f == null)
                 {
+                    if ((data == null) || (data == DBNull.Value) ||
+                        ((data as string) == string.Empty))
+                    {
+                        return string.Empty;
+                    }
                     return "Value can't be formatted.";
                 }
                 return f.ToString(null, NumberFormatInfo.CurrentInfo);
@@ -191,7 +197,7 @@ namespace JalveVex.Windows.Forms.Grids
                     step = (decimal)(1.0 / Math.Pow(10.0, decDigits));
                 }
 
-                if (resetValue || value.Equals(maxValue))
+                if (resetValue || value.Equals(Convert.ChangeType(maxValue, numberType)))
                 {
                     value = minValue;
                 }
@@ -200,7 +206,7 @@ namespace JalveVex.Windows.Forms.Grids
                     object newval = IncrementNumberBy(value, step);
                     IComparable c = newval as IComparable;
                     if (c != null &&
-                        c.CompareTo(Convert.ChangeType(step, numberType)) < 0)
+                        Math.Abs(Convert.ToDouble(newval)) < (double)step)
                     {
                         // zero-hit detection
                         value = 0;
@@ -264,7 +270,7 @@ namespace JalveVex.Windows.Forms.Grids
                     step = (decimal)(1.0 / Math.Pow(10.0, decDigits));
                 }
 
-                if (resetValue || value.Equals(minValue))
+                if (resetValue || value.Equals(Convert.ChangeType(minValue, numberType)))
                 {
                     value = maxValue;
                 }
@@ -273,7 +279,7 @@ namespace JalveVex.Windows.Forms.Grids
                     object newval = DecrementNumberBy(value, step);
                     IComparable c = newval as IComparable;
                     if (c != null &&
-                        c.CompareTo(Convert.ChangeType(step, numberType)) < 0)
+                        Math.Abs(Convert.ToDouble(newval)) < (double)step)
                     {
                         // zero-hit detection
                         value = 0;

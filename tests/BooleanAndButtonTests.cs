@@ -146,13 +146,15 @@ namespace FlyGridTests
             ButtonColumn action = new ButtonColumn("Action", "Name");
             action.CellValueAsButtonCaption = true;
             int raised = 0;
+            bool enabled = false;
             action.ButtonPress += delegate { raised++; };
             action.ButtonClick += delegate { raised++; };
-            action.ButtonEnabled += delegate(object sender, NodeBase node) { return false; };
+            action.ButtonEnabled += delegate(object sender, NodeBase node) { return enabled; };
             using (GridUi ui = new GridUi(action))
             {
                 NodeBase node = ui.Add("Name", "Anna");
                 ui.Click(ui.Cell(node, action).Location + new Size(5, 5));
+                ui.Key(Keys.Enter);
                 Assert.Equal(0, raised);
 
                 Bitmap button = ui.Paint();
@@ -160,6 +162,10 @@ namespace FlyGridTests
                 Bitmap text = ui.Paint();
                 Point corner = ui.Cell(node, action).Location + new Size(1, 1);
                 Assert.NotEqual(button.GetPixel(corner.X, corner.Y), text.GetPixel(corner.X, corner.Y));
+                enabled = true;
+                ui.Click(ui.Cell(node, action).Location + new Size(5, 5));
+                ui.Key(Keys.Enter);
+                Assert.Equal(0, raised);
             }
         }
     }

@@ -31,6 +31,9 @@ namespace FlyGridTests
 
                 ui.Edit(node, amount, "", Keys.Enter);
                 Assert.Null(node["Amount"]);
+                ui.Key(Keys.Enter);
+                Assert.Equal("", ui.Editor.Text);
+                ui.Key(Keys.Escape);
                 Assert.Throws<ArgumentException>(() => amount.NumberType = TypeCode.String);
             }
         }
@@ -59,6 +62,24 @@ namespace FlyGridTests
                 ui.Editor.Select(3, 0);
                 ui.Key(Keys.Up);
                 Assert.Equal(0.6, node["Price"]);
+                ui.Key(Keys.Escape);
+
+                node["Price"] = 100.0;
+                ui.Key(Keys.Enter);
+                ui.Key(Keys.Up);
+                Assert.Equal(0.0, node["Price"]);
+                ui.Key(Keys.Down);
+                Assert.Equal(100.0, node["Price"]);
+                ui.Key(Keys.Escape);
+
+                count.MinValue = -10;
+                node["Count"] = 0;
+                ui.Key(Keys.Left);
+                ui.Key(Keys.Enter);
+                ui.Key(Keys.Down);
+                ui.Key(Keys.Down);
+                ui.Key(Keys.Up);
+                Assert.Equal(-1, node["Count"]);
             }
         }
 
@@ -158,6 +179,14 @@ namespace FlyGridTests
                 Assert.Equal(DateTime.MinValue, node["Due"]);
                 ui.Key(Keys.Down);
                 Assert.Equal("12/31/9999 23:59", ui.Editor.Text);
+                ui.Key(Keys.Escape);
+
+                due.FormatString = "d.M.yyyy H:mm";
+                node["Due"] = new DateTime(2026, 12, 11, 9, 30, 0);
+                ui.Key(Keys.Enter);
+                ui.Editor.Select(4, 0);
+                ui.Key(Keys.Down);
+                Assert.Equal(new DateTime(2026, 11, 11, 9, 30, 0), node["Due"]);
             }
         }
     }

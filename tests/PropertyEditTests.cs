@@ -17,7 +17,8 @@ namespace FlyGridTests
             None = 0,
             Top = 1,
             Bottom = 2,
-            Left = 4
+            Left = 4,
+            Edge = int.MinValue
         }
 
         public class Box
@@ -86,7 +87,7 @@ namespace FlyGridTests
         public void FlagsEnumEditorChecksTheFlagsOfTheNewValue()
         {
             Box box = new Box();
-            box.Sides = Sides.Top;
+            box.Sides = Sides.Top | Sides.Edge;
             PropertyEditColumn value = new PropertyEditColumn("Value", "Descriptor");
             value.EditObject = box;
             using (GridUi ui = new GridUi(value))
@@ -109,10 +110,11 @@ namespace FlyGridTests
                     ui.Grid.editor.CloseDropDown();
                 }));
                 ui.Key(Keys.F4);
-                Assert.Equal(new object[] { Sides.Top }, checkedBefore);
+                Assert.Equal(new object[] { Sides.Top, Sides.Edge }, checkedBefore);
                 Assert.True(closedByEnter);
-                Assert.Equal(Sides.Left, box.Sides);
-                Assert.Equal("Left", ui.Editor.Text);
+                Assert.Equal(Sides.Left | Sides.Edge, box.Sides);
+                Assert.Equal("Left, Edge", ui.Editor.Text);
+                Assert.Equal(UITypeEditorEditStyle.DropDown, new JalveVex.Windows.Forms.Design.FlagsEnumEditor().GetEditStyle());
             }
         }
 
