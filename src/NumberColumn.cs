@@ -15,8 +15,8 @@ namespace JalveVex.Windows.Forms.Grids
         private string formatString = "G";
         private bool noFormatEditValue = true;
 
-        private object maxValue = (int)100;
-        private object minValue = (int)0;
+        private object maxValue = 100;
+        private object minValue = 0;
         private TypeCode numberType = TypeCode.Int32;
 
         public NumberColumn()
@@ -179,7 +179,7 @@ namespace JalveVex.Windows.Forms.Grids
             IEditSelectionService s =
                 provider.GetService(typeof(IEditSelectionService)) as IEditSelectionService;
             
-            decimal step = (decimal)1;
+            decimal step = 1;
 
             Selection sel = Selection.Empty;
 
@@ -252,7 +252,7 @@ namespace JalveVex.Windows.Forms.Grids
             IEditSelectionService s =
                 provider.GetService(typeof(IEditSelectionService)) as IEditSelectionService;
             
-            decimal step = (decimal)1;
+            decimal step = 1;
 
             Selection sel = Selection.Empty;
 
@@ -380,10 +380,10 @@ namespace JalveVex.Windows.Forms.Grids
                     return (sbyte)(Convert.ToSByte(data) - step);
 
                 case TypeCode.Decimal:
-                    return (decimal)(Convert.ToDecimal(data) - step);
+                    return Convert.ToDecimal(data) - step;
 
                 case TypeCode.Double:
-                    return (double)(Convert.ToDouble(data) - (double)step);
+                    return Convert.ToDouble(data) - (double)step;
 
                 case TypeCode.Int16:
                     return (short)(Convert.ToInt16(data) - step);
@@ -404,7 +404,7 @@ namespace JalveVex.Windows.Forms.Grids
                     return (ulong)(Convert.ToUInt64(data) - step);
 
                 case TypeCode.Single:
-                    return (float)(Convert.ToSingle(data) - (float)step);
+                    return Convert.ToSingle(data) - (float)step;
 
                 default:
                     return null;
