@@ -83,8 +83,7 @@ namespace JalveVex.Windows.Forms.Grids
 
         public override string GetEditValue(NodeBase node)
         {
-            string editValue = base.GetTextValue(node);
-            return editValue;
+            return base.GetTextValue(node);
         }
 
         private object ConvertDataToInternalValue(object data)
@@ -97,18 +96,15 @@ namespace JalveVex.Windows.Forms.Grids
                 }
                 else if (data is DateTime)
                 {
-                    DateTime rs = (DateTime)data;
-                    return rs;
+                    return data;
                 }
                 else if (data is string && FormatString != string.Empty)
                 {
-                    DateTime rs = DateTime.ParseExact((data as string).Trim(),
+                    return DateTime.ParseExact((data as string).Trim(),
                         FormatString, null);
-                    return rs;
                 }
-                DateTime res = (data is DBNull) ?
+                return (data is DBNull) ?
                     DateTime.Today : Convert.ToDateTime(data);
-                return res;
             }
             catch
             {

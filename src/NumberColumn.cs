@@ -204,8 +204,7 @@ namespace JalveVex.Windows.Forms.Grids
                 else
                 {
                     object newval = IncrementNumberBy(value, step);
-                    IComparable c = newval as IComparable;
-                    if (c != null &&
+                    if (newval is IComparable &&
                         Math.Abs(Convert.ToDouble(newval)) < (double)step)
                     {
                         // zero-hit detection
@@ -277,8 +276,7 @@ namespace JalveVex.Windows.Forms.Grids
                 else
                 {
                     object newval = DecrementNumberBy(value, step);
-                    IComparable c = newval as IComparable;
-                    if (c != null &&
+                    if (newval is IComparable &&
                         Math.Abs(Convert.ToDouble(newval)) < (double)step)
                     {
                         // zero-hit detection

@@ -49,9 +49,7 @@ namespace JalveVex.Windows.Forms.Grids
             internalGet = true;
             try
             {
-                string editValue = GetTextValue(node);
-
-                return editValue;
+                return GetTextValue(node);
             }
             finally
             {
