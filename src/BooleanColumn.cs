@@ -100,9 +100,9 @@ namespace JalveVex.Windows.Forms.Grids {
 		/// <returns>Returns true if the click was completely handled and was absorbed.</returns>
 		public override bool OnCellClick(FlyGrid grid, NodeBase node, Point clickPt) {
 			if (!this.ReadOnly && (node == null || !node.ReadOnly) && !OnIsReadOnly(grid, node)) {
-				JalveVex.Windows.Forms.FlyGridViewPort port = grid.ActivePort;
+				FlyGridViewPort port = grid.ActivePort;
 				Rectangle r = GetEditableCellRect(grid.ActiveRootPort, port, node);
-				r.Offset((port.Location));
+				r.Offset(port.Location);
 				if (this.GetImageRectangle(null, r).Contains(clickPt)) {
 					SetValue(node, SwitchValue(node));
 					return true;

@@ -37,7 +37,7 @@ namespace JalveVex.Windows.Forms.Grids
     }
 
     public class DateTimeColumn 
-            : DateTimeColumnBase, JalveVex.Windows.Forms.Grids.ISupportsCustomDropDown
+            : DateTimeColumnBase, ISupportsCustomDropDown
     {
         private string formatString = "g";
 
